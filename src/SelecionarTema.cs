@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SelecionarTema : MonoBehaviour
+{
+    private void Awake()
+    {
+    }
+
+    public static List<Tema> temas = new List<Tema>();
+
+    public string temaId; // Aqui recebe "introducao_sociologia", "ciencia_politica", etc do Inspector
+    public TextMeshProUGUI button;
+    private void Start()
+    {
+        Selecionar();
+    }
+    public void Selecionar()
+    {
+        Tema tema = Tema.GetTema(temaId);
+
+        if (tema == null)
+        {
+            Debug.LogWarning("Tema é nulo ao selecionar: " + temaId);
+            return;
+        }
+
+        bool usasndoTema;
+
+        if (temas.Contains(tema))
+        {
+            temas.Remove(tema);
+            usasndoTema = false;
+        }
+        else
+        {
+            temas.Add(tema);
+            usasndoTema = true;
+        }
+        Debug.Log(string.Format("Selecionando {0} = {1}", tema.GetNome(), usasndoTema));
+        AtualizarVisual(usasndoTema);
+    }
+
+    private void AtualizarVisual(bool ativo)
+    {
+        if (ativo)
+        {
+            button.color = Color.green;
+        }
+        else
+        {
+            button.color = Color.white;
+        }
+    }
+}
