@@ -54,7 +54,7 @@ public static class RankingGerenciar
                 List<int> posicoesTorres = new List<int>();
                 try
                 {
-                    posicoesTorres = pecas.GetPosicoesTorresAtivas(cor);
+                    posicoesTorres = pecas.GetPosicoesTorresAtivas(jogador.getCorEncurtado());
                 }
                 catch (System.Exception ex)
                 {

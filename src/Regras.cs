@@ -8,7 +8,7 @@ public class Regras : MonoBehaviour
     public Dado dado;
     public Turno turno; // Referência para atualizar o ranking quando a regra "Volta à B" acontece
 
-    public int VerificarCasaEspecial(string cor, int casaAtual, int indicePeca)
+    public int VerificarCasaEspecial(string cor, int casaAtual, int indicePeca = -1)
     {
         if (casaAtual < 0) return 0;
 

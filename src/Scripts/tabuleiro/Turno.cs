@@ -85,6 +85,7 @@ public class Turno : MonoBehaviour
                 else if (cor == "vm") pecas.pecasVm.ForEach(gameObject => gameObject.SetActive(false));
             }
         }
+        IniciarTurno();
     }
 
     // ---------------------------
