@@ -30,6 +30,7 @@ public static class Jogo
         Cenas.Registrar();
         SceneManager.LoadScene("Menu");
         Motor.Quadro();
+        Motor.Quadro();
     }
 
     public static string Executar(string linha)

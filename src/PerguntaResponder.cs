@@ -44,7 +44,7 @@ public class PerguntaResponder : MonoBehaviour
     private bool aberto;    // Se está aberta a moldura
 
     // Guarda os IDs das perguntas que já foram respondidas na partida atual
-    private static HashSet<int> perguntasRespondidas = new HashSet<int>();
+    private HashSet<int> perguntasRespondidas = new HashSet<int>();
 
     // Método estático com jogador alvo e, opcionalmente, tema específico
     public static void ResponderCarta(string jogadorPunido, string temaId = null)
