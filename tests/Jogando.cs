@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using TMPro;
 using UnityEngine;
@@ -24,7 +25,7 @@ public abstract class Jogando
     protected static Turno T => Achar<Turno>();
     protected static Dado D => Achar<Dado>();
     protected static TextMeshProUGUI Txt(string nome) => GameObject.Find(nome)?.GetComponent<TextMeshProUGUI>();
-    protected static string Texto(string nome) => Txt(nome)?.text;
+    protected static string Texto(string nome) => Txt(nome) == null ? null : Regex.Replace(Txt(nome).text, "<[^>]*>", "");
     protected static bool Visivel(string nome) => GameObject.Find(nome) != null;
     protected static bool Clicavel(string nome) => GameObject.Find(nome)?.GetComponent<Button>().interactable ?? false;
 
@@ -85,6 +86,6 @@ public abstract class Jogando
     // Põe a peça na casa de índice dado no caminho da sua cor (-1: base), sem animação
     protected static void Colocar(string cor, int indice, int posicao) => P.MoverPeca(cor, indice, posicao - Posicao(cor, indice));
 
-    // O índice, no caminho da cor, da casa_N do tabuleiro
-    protected static int Indice(string cor, int casa) => P.GetCaminho(cor).FindIndex(c => c.name == "casa_" + casa);
+    // O índice, no caminho da cor outra, da casa em que fica o índice dado do caminho de cor
+    protected static int Mesma(string cor, int indice, string outra) => P.GetCaminho(outra).IndexOf(P.GetCaminho(cor)[indice]);
 }
