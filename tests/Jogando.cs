@@ -63,7 +63,7 @@ public abstract class Jogando
 
     protected static void Responder(bool certo)
     {
-        Esperar(() => Visivel("alternativaA"));
+        Esperar(() => Visivel("alternativaA") && "ABC".All(l => Txt("alternativa" + l).color.Equals(Color.white))); // ainda sem resposta
         char letra = Certa();
         Fazer("clique alternativa" + (certo ? letra : letra == 'A' ? 'B' : 'A'));
     }
@@ -76,7 +76,8 @@ public abstract class Jogando
         Esperar(() => Visivel("alternativaA"));
         D.ForceValores(d1, d2);
         Responder(certo);
-        if (certo) Esperar(() => P.GetTodasAsCores().Any(c => Enumerable.Range(0, 4).Any(i => Clicavel(Peca(c, i)))) || T.torresAtivas.Any(t => t.btn.interactable));
+        string vez = T.GetCorAtual();
+        if (certo) Esperar(() => !Visivel("telaPergunta") && Enumerable.Range(0, 4).Any(i => Clicavel(Peca(vez, i))) || T.torresAtivas.Any(t => t.cor == vez && t.btn.interactable));
     }
 
     protected static string Peca(string cor, int indice) => "Peca" + char.ToUpper(cor[0]) + cor[1] + "_" + (indice + 1);
