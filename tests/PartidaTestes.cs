@@ -117,7 +117,8 @@ public class PartidaTestes : Jogando
     [Fact]
     public void PecaNoFimDoCaminhoEncerraEVitoriaVoltaAoMenu()
     {
-        Criar("amarelo Ana,azul Bia", "0 1 2");
+        string[] soMarx = { "clique exibirTemas", "clique DesmarcarTodos", "clique karl_marx" };
+        Criar("amarelo Ana,azul Bia", "0", soMarx);
         string vez = T.GetCorAtual();
         string nome = vez == "am" ? "ANA" : "BIA", outro = vez == "am" ? "BIA" : "ANA";
         Colocar(vez, 0, 49);
@@ -131,10 +132,10 @@ public class PartidaTestes : Jogando
 
         Fazer("clique voltarMenu");
         Assert.Null(Partida.GetPartida());
-        Criar("verde Caio,vermelho Duda", "1");
+        Criar("verde Caio,vermelho Duda", "0", soMarx);
         Assert.Equal("CAIO", Texto("verde"));
         Fazer("clique rodar", "espera 4");
-        Assert.True(Visivel("alternativaA"));
+        Assert.True(Visivel("alternativaA")); // a nova partida pode repetir a pergunta da anterior
     }
 
     [Fact]
