@@ -162,6 +162,11 @@ public class PerguntaResponder : MonoBehaviour
 
                 if (pergunta == null)
                 {
+                    if (temaSelecionado == "aleatoria") // outro tema não ajuda: qualquer tema já foi buscado
+                    {
+                        Partida.GetPartida().FinalizarJogo("Não há mais perguntas disponíveis!");
+                        return;
+                    }
                     Debug.LogWarning($"[PerguntaResponder] Nenhuma pergunta disponível para o tema '{temaSelecionado}' com o filtro de dificuldades atual. Tentando outro...");
                     ExibirPara(jogadorPunido, null, atacante, crise);
                     return;

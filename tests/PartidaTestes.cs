@@ -115,6 +115,29 @@ public class PartidaTestes : Jogando
     }
 
     [Fact]
+    public void CriseDepoisDaUltimaPerguntaEncerraAPartida()
+    {
+        Criar("amarelo Ana,azul Bia", "0", "clique exibirTemas", "clique DesmarcarTodos", "clique karl_marx");
+        string copia = System.IO.Path.GetTempFileName();
+        System.IO.File.Copy(BancoDeDadosCaminho, copia, true);
+        using (var con = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + copia + ";Pooling=False;Foreign Keys=False"))
+        {
+            con.Open();
+            var cmd = con.CreateCommand();
+            cmd.CommandText = "DELETE FROM perguntas WHERE NOT (tema = 'karl_marx' AND dificuldade = 0)"; // só a pergunta da jogada
+            cmd.ExecuteNonQuery();
+        }
+        BancoDeDados.Iniciar(copia);
+        string vez = T.GetCorAtual();
+        Colocar(vez, 0, 1);
+        Jogada(2, 3);
+        Fazer("clique " + Peca(vez, 0)); // cai na casa de crise
+        Esperar(() => Texto("motivo")?.Length > 0);
+        Assert.Equal("Não há mais perguntas disponíveis!", Texto("motivo"));
+        System.IO.File.Delete(copia);
+    }
+
+    [Fact]
     public void PecaNoFimDoCaminhoEncerraEVitoriaVoltaAoMenu()
     {
         string[] soMarx = { "clique exibirTemas", "clique DesmarcarTodos", "clique karl_marx" };

@@ -184,13 +184,15 @@ public class TabuleiroTestes : Jogando
     }
 
     [Fact]
-    public void CasaDeCriseAntesDeDozeCasasVoltaParaABase()
+    public void CasaDeCriseAntesDeDozeCasasVoltaParaABaseEAVezPassaSemOutroMovimento()
     {
-        Colocar(vez, 0, 1);
-        Jogada(2, 3);
+        Colocar(vez, 0, 0);
+        Jogada(6, 5);
+        Fazer("clique dado2");
         Clicar(vez, 0);
         Responder(false);
         Esperar(() => Posicao(vez, 0) == -1);
+        Esperar(() => T.GetCorAtual() == outra); // o 6 já usado e o 5 que sobrou não tiram peça da base
     }
 
     [Fact]

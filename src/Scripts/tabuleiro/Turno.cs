@@ -1484,11 +1484,11 @@ public class Turno : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             bool pecaNaBase = pecas.GetListaPosicoes(corAtual)[i] == -1;
-            bool permitidoSair = regras.SaidaDado1() || regras.SaidaDado2();
+            bool permitidoSair = (regras.SaidaDado1() && !dado.GetN1Usado()) || (regras.SaidaDado2() && !dado.GetN2Usado());
             pecasSelecionaveis[i] = !pecaNaBase || permitidoSair;
         }
 
-        if (regras.TodasnaBase(corAtual))
+        if (regras.TodasnaBase(corAtual) && !dado.GetN1Usado() && !dado.GetN2Usado())
         {
             for (int i = 0; i < 4; i++)
             {
