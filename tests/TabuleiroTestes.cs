@@ -196,6 +196,18 @@ public class TabuleiroTestes : Jogando
     }
 
     [Fact]
+    public void TorreEmCasaDeCriseAntesDeDozeCasasVoltaParaABaseEAVezPassa()
+    {
+        var torre = Torre(vez, 0);
+        Jogada(6, 5);
+        Fazer("clique dado2", "clique " + torre.name);
+        Responder(false);
+        Esperar(() => T.GetCorAtual() == outra);
+        Assert.Equal(new[] { -1, -1 }, P.GetListaPosicoes(vez).Take(2));
+        Assert.DoesNotContain(torre, T.torresAtivas);
+    }
+
+    [Fact]
     public void TorreEmCasaDeBemEstarAvancaDoze()
     {
         var torre = Torre(vez, 7);

@@ -925,6 +925,7 @@ public class Turno : MonoBehaviour
                 if (extra == -99)
                 {
                     torre.DesmontarTorre(); // Desfaz a torre
+                    torresAtivas.Remove(torre);
                     aplicaMovimento = false;
                     Debug.Log("❌ Resposta incorreta! Penalidade: Enviado para a base.");
                     yield return StartCoroutine(mostrarTurno(jogadorAtualStatic, "ERROU A CARTA DE CRISE E SUA TORRE FOI REMOVIDA!", 5f));
