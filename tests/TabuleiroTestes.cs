@@ -196,6 +196,18 @@ public class TabuleiroTestes : Jogando
     }
 
     [Fact]
+    public void PecaQueSaiuDaBaseNaoAndaDeNovoEAVezPassa()
+    {
+        Colocar(vez, 0, 9);
+        Jogada(6, 1);
+        Fazer("clique dado2");
+        Clicar(vez, 1);
+        Colocar(vez, 0, -1); // o fim de um ataque que a empurrou de volta
+        Esperar(() => T.GetCorAtual() == outra); // o 1 que sobrou não tira outra peça da base nem move a que saiu
+        Assert.Equal(5, Posicao(vez, 1));
+    }
+
+    [Fact]
     public void TorreEmCasaDeCriseAntesDeDozeCasasVoltaParaABaseEAVezPassa()
     {
         var torre = Torre(vez, 0);

@@ -1486,7 +1486,7 @@ public class Turno : MonoBehaviour
         {
             bool pecaNaBase = pecas.GetListaPosicoes(corAtual)[i] == -1;
             bool permitidoSair = (regras.SaidaDado1() && !dado.GetN1Usado()) || (regras.SaidaDado2() && !dado.GetN2Usado());
-            pecasSelecionaveis[i] = !pecaNaBase || permitidoSair;
+            pecasSelecionaveis[i] = pecaNaBase ? permitidoSair && !alguemSaiuDaBase : i != indicePecaQueSaiuDaBase;
         }
 
         if (regras.TodasnaBase(corAtual) && !dado.GetN1Usado() && !dado.GetN2Usado())
