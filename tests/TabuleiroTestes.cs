@@ -91,6 +91,20 @@ public class TabuleiroTestes : Jogando
     }
 
     [Fact]
+    public void PecaQueSaiDaBaseECaiEmTorreInimigaPodeSairNaNovaJogada()
+    {
+        Torre(outra, Mesma(vez, 4, outra));
+        Jogada(2, 3);
+        Clicar(vez, 0);
+        Esperar(() => Texto("turnoAcao") == "CAIU EM UMA TORRE! RODE OS DADOS NOVAMENTE!");
+        Assert.Equal(-1, Posicao(vez, 0));
+        Jogada(3, 3);
+        Clicar(vez, 0);
+        Esperar(() => T.GetCorAtual() == outra);
+        Assert.Equal(5, Posicao(vez, 0));
+    }
+
+    [Fact]
     public void TorreDerrubaPecaInimigaSemPergunta()
     {
         var torre = Torre(vez, 2);

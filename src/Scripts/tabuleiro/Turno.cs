@@ -1199,6 +1199,7 @@ public class Turno : MonoBehaviour
             Debug.Log("🚨 Peça caiu em torre inimiga. Voltando para posição anterior e reroll!");
 
             pecaCaiuEmTorre = true;
+            alguemSaiuDaBase = false;
             dadoRoladoNesteTurno = false;
 
             if (posicaoAnterior == -1)
