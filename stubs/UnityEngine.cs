@@ -175,6 +175,7 @@ namespace UnityEngine
         public static void Quadro()
         {
             agora += Passo;
+            SceneManager.CarregarPendente();
             Acordar();
             foreach (var c in semStart.ToList())
             {
@@ -189,7 +190,6 @@ namespace UnityEngine
             }
             Avancar(false);
             Avancar(true);
-            SceneManager.CarregarPendente();
         }
 
         internal static void Adicionado(Component componente)
@@ -383,7 +383,7 @@ namespace UnityEngine.SceneManagement
         // O que numa Unity é o arquivo da cena: o código que monta os seus objetos.
         public static void RegistrarCena(string nome, Action montar) { cenas[nome] = montar; }
 
-        // Como na Unity, a cena troca no fim do quadro.
+        // Como na Unity, a cena troca no começo do quadro seguinte, antes dos Start e do que é desenhado.
         public static void LoadScene(string nome) { pendente = nome; }
 
         internal static void CarregarPendente()
