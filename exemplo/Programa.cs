@@ -113,7 +113,7 @@ public static class Jogo
     }
 
     private static string Casa(Pecas pecas, string cor, int posicao) =>
-        posicao < 0 ? "base" : pecas.GetCaminho(cor)[posicao].name;
+        posicao < 0 ? "base" : pecas.GetCaminho(cor)[Math.Min(posicao, pecas.GetCaminho(cor).Count - 1)].name;
 
     private static string Cor(Color c) =>
         c.r == 1 && c.g == 1 && c.b == 1 ? "" : $" [#{(int)Math.Round(c.r * 255):X2}{(int)Math.Round(c.g * 255):X2}{(int)Math.Round(c.b * 255):X2}]";

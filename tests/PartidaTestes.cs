@@ -162,6 +162,23 @@ public class PartidaTestes : Jogando
     }
 
     [Fact]
+    public void TorreQueChegaAoFimEncerraEATelaMostraCadaQuadro()
+    {
+        Criar();
+        string vez = T.GetCorAtual(), nome = Partida.GetPartida().getJogadorPorCor(vez).getNome();
+        var torre = Torre(vez, P.GetCaminho(vez).Count - 3);
+        Jogada(2, 3);
+        Fazer("clique " + torre.name);
+        for (int quadro = 0; !Visivel("voltarMenu"); quadro++)
+        {
+            Assert.True(quadro < 2000, "a Vitoria não veio");
+            Motor.Quadro();
+            Jogo.Tela();
+        }
+        Assert.Equal($"A peça de {nome} chegou ao fim!", Texto("motivo"));
+    }
+
+    [Fact]
     public void ModoTesteComTodasAsEquipesChamadas0()
     {
         Criar("amarelo 0,azul 0", "1");

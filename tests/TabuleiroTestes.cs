@@ -14,15 +14,6 @@ public class TabuleiroTestes : Jogando
 
     private void Clicar(string cor, int indice) => Fazer("clique " + Peca(cor, indice));
 
-    // Duas peças da cor na casa de índice dado e a torre que o Turno forma com elas
-    private Torres Torre(string cor, int posicao)
-    {
-        Colocar(cor, 0, posicao);
-        Colocar(cor, 1, posicao);
-        T.VerificarTorre(cor, 1, posicao);
-        return T.torresAtivas.Single(t => t.cor == cor);
-    }
-
     [Fact]
     public void PrimeiraPecaSaiComOsDoisDadosSomadosEAVezPassa()
     {
