@@ -7,6 +7,7 @@ public class Regras : MonoBehaviour
     public Pecas pecas;
     public Dado dado;
     public Turno turno; // Referência para atualizar o ranking quando a regra "Volta à B" acontece
+    public List<string> voltando = new List<string>(); // Cores com uma peça ainda voltando para a base
 
     public int VerificarCasaEspecial(string cor, int casaAtual, int indicePeca = -1)
     {
@@ -88,6 +89,7 @@ public class Regras : MonoBehaviour
 
         int posicaoAtual = posicoes[indicePeca];
 
+        voltando.Add(cor);
         // Volta caminhando para trás, casa por casa
         for (int i = posicaoAtual - 1; i >= 0; i--)
         {
@@ -111,6 +113,7 @@ public class Regras : MonoBehaviour
 
         // Marca que a peça está de fora do tabuleiro principal (base)
         posicoes[indicePeca] = -1;
+        voltando.Remove(cor);
 
         // Atualiza o ranking visual quando a peça "Volta à B"
         if (turno != null)

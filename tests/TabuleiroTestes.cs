@@ -213,6 +213,18 @@ public class TabuleiroTestes : Jogando
     }
 
     [Fact]
+    public void PecaQueVoltaParaABaseSoFicaClicavelNaBase()
+    {
+        Colocar(vez, 0, 30);
+        Achar<Regras>().EnviarParaBase(vez, 0); // a defesa perdida
+        Jogada(4, 4);
+        Assert.Equal(-1, Posicao(vez, 0));
+        Clicar(vez, 0);
+        Esperar(() => T.GetCorAtual() == outra);
+        Assert.Equal(7, Posicao(vez, 0));
+    }
+
+    [Fact]
     public void TorreEmCasaDeCriseAntesDeDozeCasasVoltaParaABaseEAVezPassa()
     {
         var torre = Torre(vez, 0);

@@ -1274,6 +1274,10 @@ public class Turno : MonoBehaviour
         if (ResultadoPergunta.ultimaRespostaCorreta)
         {
             Debug.Log("✅ Resposta correta, habilitando seleção de peças.");
+            while (regras.voltando.Contains(corAtual))
+            {
+                yield return null;
+            }
             HabilitarSelecaoDePecas(corAtual);
             AtualizarCliquesDasTorres();
             esperandoPlayer = true;
