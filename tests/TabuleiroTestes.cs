@@ -217,6 +217,8 @@ public class TabuleiroTestes : Jogando
     {
         Colocar(vez, 0, 30);
         Achar<Regras>().EnviarParaBase(vez, 0); // a defesa perdida
+        T.AtualizarCliquesDasPecas(); // o que a jogada de outra cor chama ao terminar
+        Assert.False(Clicavel(Peca(vez, 0)));
         Jogada(4, 4);
         Assert.Equal(-1, Posicao(vez, 0));
         Clicar(vez, 0);

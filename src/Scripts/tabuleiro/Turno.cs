@@ -1491,7 +1491,7 @@ public class Turno : MonoBehaviour
         {
             bool pecaNaBase = pecas.GetListaPosicoes(corAtual)[i] == -1;
             bool permitidoSair = (regras.SaidaDado1() && !dado.GetN1Usado()) || (regras.SaidaDado2() && !dado.GetN2Usado());
-            pecasSelecionaveis[i] = pecaNaBase ? permitidoSair && !alguemSaiuDaBase : i != indicePecaQueSaiuDaBase;
+            pecasSelecionaveis[i] = !regras.voltando.Contains(corAtual) && (pecaNaBase ? permitidoSair && !alguemSaiuDaBase : i != indicePecaQueSaiuDaBase);
         }
 
         if (regras.TodasnaBase(corAtual) && !dado.GetN1Usado() && !dado.GetN2Usado())
