@@ -146,7 +146,7 @@ public class PerguntaResponder : MonoBehaviour
                     pergunta = BancoDeDados.GetBancoDeDados().CriarPerguntaFalsaParaTestes();
                     Debug.Log("Retornando pergunta falsa. (Modo teste ativado)");
                 }
-                else if (temaId == "aleatoria")
+                else if (temaSelecionado == "aleatoria")
                 {
                     // Crise aleatória (derrota dos desafios): qualquer tema/dificuldade, sem repetição
                     pergunta = BancoDeDados.GetBancoDeDados()
@@ -168,7 +168,7 @@ public class PerguntaResponder : MonoBehaviour
                         return;
                     }
                     Debug.LogWarning($"[PerguntaResponder] Nenhuma pergunta disponível para o tema '{temaSelecionado}' com o filtro de dificuldades atual. Tentando outro...");
-                    ExibirPara(jogadorPunido, null, atacante, crise);
+                    ExibirPara(jogadorPunido, null, atacante, crise, bemestar);
                     return;
                 }
 
@@ -530,6 +530,7 @@ public class PerguntaResponder : MonoBehaviour
         }
         
         aberto = false;
+        CancelInvoke("Encerrar"); // fechada antes da hora: o fechamento agendado não fecha a próxima
 
         txtExplicacao.text = "";
         txtExplicacao.gameObject.SetActive(false);

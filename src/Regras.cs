@@ -110,6 +110,7 @@ public class Regras : MonoBehaviour
         {
             peca.transform.position = baseCor.transform.position;
         }
+        peca.transform.localScale = Vector3.one; // sozinha na base, tamanho normal
 
         // Marca que a peça está de fora do tabuleiro principal (base)
         posicoes[indicePeca] = -1;

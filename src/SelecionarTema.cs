@@ -16,6 +16,7 @@ public class SelecionarTema : MonoBehaviour
     public TextMeshProUGUI button;
     private void Start()
     {
+        temas.Remove(Tema.GetTema(temaId)); // a cena carregada de novo: o tema continua selecionado
         Selecionar();
     }
     public void Selecionar()

@@ -111,6 +111,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine corrotina) { corrotina.terminada = true; }
 
         public void Invoke(string metodo, float segundos) => Motor.invocacoes.Add((this, metodo, Motor.agora + segundos));
+
+        public void CancelInvoke(string metodo) => Motor.invocacoes.RemoveAll(i => i.dono == this && i.metodo == metodo);
     }
 
     public class ScriptableObject : Object { }

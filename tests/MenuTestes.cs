@@ -103,6 +103,11 @@ public class MenuTestes : Jogando
         Fazer("espera 0.1"); // Start seleciona
         Assert.Contains(Tema.GetTema("durkheim"), SelecionarTema.temas);
         Assert.Equal(Color.green, selecionar.button.color);
+        var deNovo = new GameObject("deNovo").AddComponent<SelecionarTema>(); // a cena carregada outra vez
+        deNovo.temaId = "durkheim";
+        deNovo.button = deNovo.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        Fazer("espera 0.1");
+        Assert.Contains(Tema.GetTema("durkheim"), SelecionarTema.temas);
         selecionar.Selecionar();
         Assert.DoesNotContain(Tema.GetTema("durkheim"), SelecionarTema.temas);
     }

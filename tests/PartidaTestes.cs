@@ -52,9 +52,12 @@ public class PartidaTestes : Jogando
         Assert.Contains(vez, ordem);
         Assert.Equal("RODE OS DADOS!", Texto("jogando" + Peca(vez, 0).Substring(4, 2)));
         Assert.Equal(1f, GameObject.Find("hud" + Peca(vez, 0).Substring(4, 2)).GetComponent<CanvasGroup>().alpha);
+        Fazer("espera 3.5");
+        Assert.Equal("RODE OS DADOS!", Texto("turnoAcao")); // o aviso do começo já saiu e não apaga este
         for (int i = 1; i <= 3; i++)
         {
             Jogada(1, 1, false);
+            Fazer("clique explicacao", "clique explicacao"); // lida e fechada: a carta da próxima equipe fica aberta
             Esperar(() => T.GetCorAtual() != vez);
             Assert.Equal(ordem[(ordem.IndexOf(vez) + 1) % 3], T.GetCorAtual());
             vez = T.GetCorAtual();

@@ -7,7 +7,7 @@ public class TabuleiroTestes : Jogando
 
     public TabuleiroTestes()
     {
-        Criar();
+        Criar("amarelo Azul,azul Amarelo"); // nomes de cor: o defensor de um ataque é achado pela cor, não pelo nome
         vez = T.GetCorAtual();
         outra = Outra(vez);
     }
@@ -111,14 +111,20 @@ public class TabuleiroTestes : Jogando
     public void TorreInimigaDesafiadaEDesmontadaQuandoODonoErra()
     {
         var torre = Torre(vez, 2);
-        var inimiga = Torre(outra, Mesma(vez, 7, outra));
+        var longe = Torre(outra, Mesma(vez, 30, outra)); // a outra torre do dono, antes na lista
+        int casa = Mesma(vez, 7, outra);
+        Colocar(outra, 2, casa);
+        Colocar(outra, 3, casa);
+        T.VerificarTorre(outra, 3, casa);
+        var inimiga = T.torresAtivas.Last();
         Jogada(2, 3);
         Fazer("clique " + torre.name);
         Responder(false);
-        Esperar(() => P.GetListaPosicoes(outra).Take(2).All(p => p == -1));
+        Esperar(() => P.GetListaPosicoes(outra).Skip(2).All(p => p == -1));
         Assert.False(inimiga.gameObject.activeSelf);
         Assert.DoesNotContain(inimiga, T.torresAtivas);
-        Assert.True(Visivel(Peca(outra, 0)));
+        Assert.True(Visivel(Peca(outra, 2)));
+        Assert.Contains(longe, T.torresAtivas);
     }
 
     [Fact]

@@ -57,6 +57,7 @@ public class Partida : MonoBehaviour
         Debug.Log("[PARTIDA] Cancelando partida");
         SceneManager.LoadScene("Menu");
         instance = null;
+        Destroy(gameObject);
     }
 
     public void FinalizarJogo(string motivo)
@@ -144,6 +145,10 @@ public class Partida : MonoBehaviour
         if (minutes > 0)
         {
             parts.Add(minutes == 1 ? "1 minuto" : minutes + " minutos");
+        }
+        if (parts.Count == 0)
+        {
+            parts.Add(seconds == 1 ? "1 segundo" : seconds + " segundos");
         }
         return string.Join(" e ", parts);
     }

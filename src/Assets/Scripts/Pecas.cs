@@ -141,6 +141,7 @@ public class Pecas : MonoBehaviour
                 {
                     pecasCor[peca].transform.position = basesAm[peca].transform.position;
                 }
+                pecasCor[peca].transform.localScale = Vector3.one; // sozinha na base, tamanho normal
         }
 
         // REPOSICIONAMENTO DINÂMICO: Remove organizar as casas, ele organiza quem está na casa de origem e destino

@@ -276,11 +276,11 @@ public class Turno : MonoBehaviour
 
         if (primeiraJogada)
         {
-            StartCoroutine(mostrarTurno(jogadorAtualStatic, "COMEÇARÁ O JOGO!"));
+            Coroutine primeiroAviso = StartCoroutine(mostrarTurno(jogadorAtualStatic, "COMEÇARÁ O JOGO!", 3f));
             primeiraJogada = false;
 
             // Mostra o nome da primeira cor durante certo tempo antes de rolar os dados
-            yield return new WaitForSeconds(3f);
+            yield return primeiroAviso;
         }
 
         yield return StartCoroutine(mostrarTurno(jogadorAtualStatic, "RODE OS DADOS!"));
@@ -894,7 +894,7 @@ public class Turno : MonoBehaviour
         else
         {
             Debug.LogError("Referência PerguntaResponder está faltando para casa especial Torre. Aplicando efeito sem pergunta.");
-            ResultadoPergunta.ultimaRespostaCorreta = (extra == 0);
+            ResultadoPergunta.ultimaRespostaCorreta = (extra > 0);
         }
 
         while (perguntaResponder != null && (perguntaResponder.EstaVendoExplicacao() || perguntaResponder.EstaRespondendo()))
@@ -948,6 +948,7 @@ public class Turno : MonoBehaviour
         {
             yield return StartCoroutine(torre.MoverTorre(extra));
         }
+        AtualizarExibicaoRanking(); // depois do efeito da casa especial na torre
     }
 
     public string GetCorAtual()
@@ -1066,10 +1067,10 @@ public class Turno : MonoBehaviour
         // Se já há uma pergunta ativa para essa torre, ignora a chamada para evitar input duplo
         if (torresComPerguntaAtiva.Contains(torreAtual)) yield break;
 
-        torresComPerguntaAtiva.Add(torreAtual);
-
         var casaDestino = pecas.GetCaminho(torreAtual.cor).ElementAtOrDefault(torreAtual.posicaoAtualTorre);
         if (casaDestino == null) yield break;
+
+        torresComPerguntaAtiva.Add(torreAtual);
 
         // Filtra TODOS os alvos (torre e peça) que estão na mesma casa
         var alvos = new List<(string corAlvo, int indiceOuTorreIdx, bool ehTorre)>();
@@ -1124,7 +1125,7 @@ public class Turno : MonoBehaviour
                 else
                 {
                     // Torre inimiga: pergunta ao dono da torre alvo
-                    var torreAlvoObj = torresAtivas.FirstOrDefault(t => t.cor == alvo.corAlvo);
+                    var torreAlvoObj = torresAtivas.FirstOrDefault(t => t.cor == alvo.corAlvo && pecas.GetCaminho(t.cor).ElementAtOrDefault(t.posicaoAtualTorre) == casaDestino);
                     if (torreAlvoObj != null)
                     {
                         Jogador donoDaTorre = partida.getJogadorPorCor(alvo.corAlvo);
@@ -1392,6 +1393,7 @@ public class Turno : MonoBehaviour
         {
             yield return StartCoroutine(pecas.MoverAnimado(cor, indicePeca, extra));
         }
+        AtualizarExibicaoRanking(); // depois do efeito da casa especial na peça
     }
 
     private IEnumerator PerguntarCasaEspecial(string corAtiva, int posicaoAtual)
@@ -1462,7 +1464,7 @@ public class Turno : MonoBehaviour
         if (perguntaResponder != null)
         {
             Debug.Log($"[PerguntarParaAtaque] Exibindo pergunta de ATAQUE para {defensor.getNome()} ({corDefensora}) contra {atacante.getNome()} ({atacante.getCor()})");
-            perguntaResponder.ExibirPara(defensor.getNome(), "aleatoria", atacante, false, false);
+            perguntaResponder.ExibirPara(defensor.getCor(), "aleatoria", atacante, false, false);
         }
         else
         {
