@@ -87,13 +87,13 @@ public abstract class Jogando
     // Põe a peça na casa de índice dado no caminho da sua cor (-1: base), sem animação
     protected static void Colocar(string cor, int indice, int posicao) => P.MoverPeca(cor, indice, posicao - Posicao(cor, indice));
 
-    // Duas peças da cor na casa de índice dado e a torre que o Turno forma com elas
-    protected static Torres Torre(string cor, int posicao)
+    // Duas peças da cor (primeira e a seguinte) na casa de índice dado e a torre que o Turno forma com elas
+    protected static Torres Torre(string cor, int posicao, int primeira = 0)
     {
-        Colocar(cor, 0, posicao);
-        Colocar(cor, 1, posicao);
-        T.VerificarTorre(cor, 1, posicao);
-        return T.torresAtivas.Single(t => t.cor == cor);
+        Colocar(cor, primeira, posicao);
+        Colocar(cor, primeira + 1, posicao);
+        T.VerificarTorre(cor, primeira + 1, posicao);
+        return T.torresAtivas.Single(t => t.cor == cor && t.indices.Contains(primeira));
     }
 
     // O índice, no caminho da cor outra, da casa em que fica o índice dado do caminho de cor

@@ -112,11 +112,7 @@ public class TabuleiroTestes : Jogando
     {
         var torre = Torre(vez, 2);
         var longe = Torre(outra, Mesma(vez, 30, outra)); // a outra torre do dono, antes na lista
-        int casa = Mesma(vez, 7, outra);
-        Colocar(outra, 2, casa);
-        Colocar(outra, 3, casa);
-        T.VerificarTorre(outra, 3, casa);
-        var inimiga = T.torresAtivas.Last();
+        var inimiga = Torre(outra, Mesma(vez, 7, outra), 2);
         Jogada(2, 3);
         Fazer("clique " + torre.name);
         Responder(false);
