@@ -49,14 +49,14 @@ public class PerguntaResponder : MonoBehaviour
     // Método estático com jogador alvo e, opcionalmente, tema específico
     public static void ResponderCarta(string jogadorPunido, string temaId = null)
     {
-        PerguntaResponder exemplo = UnityEngine.Object.FindObjectOfType<PerguntaResponder>();
-        if (exemplo == null)
+        PerguntaResponder instancia = UnityEngine.Object.FindObjectOfType<PerguntaResponder>();
+        if (instancia == null)
         {
             Debug.LogError("[PerguntaResponder] Não foi encontrada nenhuma instância de PerguntaResponder na cena.");
             return;
         }
         // chama forma unificada
-        exemplo.ExibirPara(jogadorPunido, temaId);
+        instancia.ExibirPara(jogadorPunido, temaId);
     }
 
     // permite exibir pergunta para qualquer jogador (útil para ataques)
@@ -420,15 +420,15 @@ public class PerguntaResponder : MonoBehaviour
         Alternativa alternativaEscolhida = null;
         Alternativa alternativaCorreta = null;
 
-        if (pergunta.GetAlternativaA().Correta) { alternativaEscolhida = pergunta.GetAlternativaA(); }
-        if (pergunta.GetAlternativaB().Correta) { alternativaEscolhida = pergunta.GetAlternativaB(); }
-        if (pergunta.GetAlternativaC().Correta) { alternativaEscolhida = pergunta.GetAlternativaC(); }
+        if (pergunta.GetAlternativaA().Correta) { alternativaCorreta = pergunta.GetAlternativaA(); }
+        if (pergunta.GetAlternativaB().Correta) { alternativaCorreta = pergunta.GetAlternativaB(); }
+        if (pergunta.GetAlternativaC().Correta) { alternativaCorreta = pergunta.GetAlternativaC(); }
 
-        if (alternativaMarcada == 'A') { alternativaCorreta = pergunta.GetAlternativaA(); }
-        if (alternativaMarcada == 'B') { alternativaCorreta = pergunta.GetAlternativaB(); }
-        if (alternativaMarcada == 'C') { alternativaCorreta = pergunta.GetAlternativaC(); }
+        if (alternativaMarcada == 'A') { alternativaEscolhida = pergunta.GetAlternativaA(); }
+        if (alternativaMarcada == 'B') { alternativaEscolhida = pergunta.GetAlternativaB(); }
+        if (alternativaMarcada == 'C') { alternativaEscolhida = pergunta.GetAlternativaC(); }
 
-        if (alternativaCorreta.Correta)
+        if (alternativaEscolhida.Correta)
         {
             txt.color = HexToColor("#1ea84a");
         }
@@ -436,16 +436,16 @@ public class PerguntaResponder : MonoBehaviour
         {
             txt.color = HexToColor("#c52128");
 
-            if (alternativaEscolhida != null)
+            if (alternativaCorreta != null)
             {
-                if (alternativaEscolhida.Letra == 'A') { txtAlternativaA.color = HexToColor("#1ea84a"); }
-                if (alternativaEscolhida.Letra == 'B') { txtAlternativaB.color = HexToColor("#1ea84a"); }
-                if (alternativaEscolhida.Letra == 'C') { txtAlternativaC.color = HexToColor("#1ea84a"); }
+                if (alternativaCorreta.Letra == 'A') { txtAlternativaA.color = HexToColor("#1ea84a"); }
+                if (alternativaCorreta.Letra == 'B') { txtAlternativaB.color = HexToColor("#1ea84a"); }
+                if (alternativaCorreta.Letra == 'C') { txtAlternativaC.color = HexToColor("#1ea84a"); }
             }
         }
         ExibirBotaoExplicacao();
 
-        NotificarTurno(alternativaCorreta);
+        NotificarTurno(alternativaEscolhida);
         Invoke("Encerrar", 5f);
     }
 
