@@ -442,9 +442,9 @@ public class Turno : MonoBehaviour
         }
 
         bool todasnaBase = regras.TodasnaBase(corAtual);
-        bool dadoJaRolado = !dado.GetN1Usado() && !dado.GetN2Usado();
+        bool nenhumDadoUsado = !dado.GetN1Usado() && !dado.GetN2Usado();
 
-        if (todasnaBase && dadoJaRolado)
+        if (todasnaBase && nenhumDadoUsado)
         {
             if (!dado.GetN1Usar() || !dado.GetN2Usar())
             {
@@ -757,8 +757,8 @@ public class Turno : MonoBehaviour
             {
                 yield return StartCoroutine(PecaAtacaPecaCoroutine(cor, indicePeca));
             }
-            int posApoAcoes = torreFormada != null ? torreFormada.posicaoAtualTorre : pecas.GetListaPosicoes(cor)[indicePeca];
-            if (posApoAcoes != posAntesAcoes)
+            int posAposAcoes = torreFormada != null ? torreFormada.posicaoAtualTorre : pecas.GetListaPosicoes(cor)[indicePeca];
+            if (posAposAcoes != posAntesAcoes)
             {
                 // Ataque (ou torre) moveu a peça — re-verifica o que aconteceu na nova posição
                 houveMovimento = true;
@@ -792,11 +792,11 @@ public class Turno : MonoBehaviour
                     extra = regras.VerificarCasaEspecial(cor, posAtual, indicePeca);
                     if (extra != 0)
                     {
-                        int posTorreAntesCE = pecas.GetListaPosicoes(cor)[indicePeca];
+                        int posPecaAntesCE = pecas.GetListaPosicoes(cor)[indicePeca];
                         yield return StartCoroutine(TratarCasaEspecial(cor, indicePeca, extra));
 
                         // Se a peça mudou de posição após a casa especial (recuo/avanço), re-verifica ataques e torres
-                        if (pecas.GetListaPosicoes(cor)[indicePeca] != posTorreAntesCE)
+                        if (pecas.GetListaPosicoes(cor)[indicePeca] != posPecaAntesCE)
                         {
                             houveMovimento = true;
                             veioDeCasaEspecial = true;
@@ -1030,7 +1030,7 @@ public class Turno : MonoBehaviour
             yield break;
         }
 
-        System.Action onWrong = () =>
+        System.Action aoErrar = () =>
         {
             List<int> posDefensora = pecas.GetListaPosicoes(corDefensora);
             if (posDefensora != null && indiceDefensora >= 0 && indiceDefensora < posDefensora.Count && posDefensora[indiceDefensora] >= 0)
@@ -1043,7 +1043,7 @@ public class Turno : MonoBehaviour
             }
         };
 
-        yield return StartCoroutine(PerguntarParaAtaque(onWrong, corDefensora));
+        yield return StartCoroutine(PerguntarParaAtaque(aoErrar, corDefensora));
 
         if (ResultadoPergunta.ultimaRespostaCorreta)
         {
@@ -1591,7 +1591,7 @@ public class Turno : MonoBehaviour
                 if (posInimigas[i] < 0) continue;
 
                 // Verifica se a peça está dentro de uma torre
-                Torres torreInimiga = (Torres)pecas.EstaEmTorre(corInimiga, i, torresAtivas);
+                Torres torreInimiga = pecas.EstaEmTorre(corInimiga, i, torresAtivas);
                 if (torreInimiga != null) continue;
 
                 GameObject posInimiga = pecas.GetCaminho(corInimiga)[posInimigas[i]];
@@ -1684,23 +1684,23 @@ public class Turno : MonoBehaviour
         // Somente após resolver os ataques, tenta criar torre para as peças que ainda estão na posição
         if (!torresAtivas.Any(t => t.cor == cor && t.posicaoAtualTorre == novaPosicao))
         {
-            var peOnde = posicoes.Select((pos, index) => new { pos, index })
+            var indicesNaCasa = posicoes.Select((pos, index) => new { pos, index })
                                  .Where(p => p.index != indicePeca && p.pos == novaPosicao)
                                  .Select(p => p.index).ToList();
 
-            if (peOnde.Count > 0)
+            if (indicesNaCasa.Count > 0)
             {
-                peOnde.Add(indicePeca);
-                if (peOnde.Count >= 2)
+                indicesNaCasa.Add(indicePeca);
+                if (indicesNaCasa.Count >= 2)
                 {
                     Torres torreDisponivel = torresDisponiveis.FirstOrDefault(t =>
                         t != null && !t.gameObject.activeSelf && t.cor == cor);
 
                     if (torreDisponivel != null)
                     {
-                        torreDisponivel.CriarTorre(cor, peOnde[0], peOnde[1], novaPosicao);
+                        torreDisponivel.CriarTorre(cor, indicesNaCasa[0], indicesNaCasa[1], novaPosicao);
                         torresAtivas.Add(torreDisponivel);
-                        Debug.Log($"Torre criada para {cor} na posição {novaPosicao} com peças {peOnde[0]} e {peOnde[1]}.");
+                        Debug.Log($"Torre criada para {cor} na posição {novaPosicao} com peças {indicesNaCasa[0]} e {indicesNaCasa[1]}.");
                     }
                     else
                     {
