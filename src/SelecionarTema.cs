@@ -29,20 +29,20 @@ public class SelecionarTema : MonoBehaviour
             return;
         }
 
-        bool usasndoTema;
+        bool usandoTema;
 
         if (temas.Contains(tema))
         {
             temas.Remove(tema);
-            usasndoTema = false;
+            usandoTema = false;
         }
         else
         {
             temas.Add(tema);
-            usasndoTema = true;
+            usandoTema = true;
         }
-        Debug.Log(string.Format("Selecionando {0} = {1}", tema.GetNome(), usasndoTema));
-        AtualizarVisual(usasndoTema);
+        Debug.Log(string.Format("Selecionando {0} = {1}", tema.GetNome(), usandoTema));
+        AtualizarVisual(usandoTema);
     }
 
     private void AtualizarVisual(bool ativo)
