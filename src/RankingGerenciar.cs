@@ -43,7 +43,7 @@ public static class RankingGerenciar
         {
             string cor = jogador.getCor();
 
-            System.Collections.Generic.List<int> posicoes = pecas.GetListaPosicoes(cor);
+            List<int> posicoes = pecas.GetListaPosicoes(cor);
             int melhor = -1;
             if (posicoes != null)
             {

@@ -235,8 +235,7 @@ public class Pecas : MonoBehaviour
             case "vd": offset = 26; break;
             case "am": offset = 39; break;
         }
-        int pos = (offset + posLocal) % 52;
-        return pos;
+        return (offset + posLocal) % 52;
     }
 
 // Método auxiliar para incluir torres

@@ -93,17 +93,14 @@ public class Torres : MonoBehaviour
         }
     }
 
-    // Usa caminho localmente
-    var caminhoLocal = caminho;
-
     // Verifica lista vazia (evita IndexOutOfRange)
-    if (caminhoLocal.Count == 0)
+    if (caminho.Count == 0)
     {
         Debug.LogError("[TORRE] Caminho vazio para cor: " + cor);
         return false;
     }
 
-    transform.position = caminhoLocal[posCasaIndice].transform.position;
+    transform.position = caminho[posCasaIndice].transform.position;
     posicaoAtualTorre = posCasaIndice;
     gameObject.SetActive(true);
 

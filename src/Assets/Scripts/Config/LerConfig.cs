@@ -316,7 +316,7 @@ public class LerConfig : MonoBehaviour
     }
 
     // Saber os 'textInputs'
-    public void lerEntrada(System.String key, System.String entrada)
+    public void lerEntrada(string key, string entrada)
     {
         Debug.Log("Lendo entrada " + key + " = " + entrada);
 
