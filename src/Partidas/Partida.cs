@@ -62,13 +62,13 @@ public class Partida : MonoBehaviour
 
     public void FinalizarJogo(string motivo)
     {
-        // 1. Pausar o tempo (Comum)
+        // Pausar o tempo
         PararTimer();
         jogando = false;
 
         fimMotivo = motivo;
 
-        // 2. Calcular o Ranking FINAL e salvar os dados (Comum)
+        // Calcular o Ranking FINAL e salvar os dados
         List<RankingGerenciar.RankingEntry> finalRanking = null;
 
         Debug.Log("Tempo esgotado ou vitória detectada! Calculando e salvando ranking...");

@@ -111,7 +111,7 @@ public class Pecas : MonoBehaviour
         // Atualiza posição numérica
         posicoes[peca] = destino;
 
-        // Move fisicamente (Sua lógica de base fixa original)
+        // Move fisicamente
         if (destino >= 0)
         {
            if (caminho.Count > destino &&caminho[destino] == null)
@@ -144,7 +144,7 @@ public class Pecas : MonoBehaviour
                 pecasCor[peca].transform.localScale = Vector3.one; // sozinha na base, tamanho normal
         }
 
-        // REPOSICIONAMENTO DINÂMICO: Remove organizar as casas, ele organiza quem está na casa de origem e destino
+        // REPOSICIONAMENTO DINÂMICO: organiza quem está na casa de origem e destino
         if (posAtual >= 0 && posAtual < caminho.Count && caminho[posAtual] != null)
         {
             ReposicionarPecasNaCasa(caminho[posAtual], GetObjetosNaCasaComTorres(caminho[posAtual]));

@@ -41,7 +41,7 @@ public class VitoriaGerenciar : MonoBehaviour
         // Tempo total
         if (ultimaPartida != null && textoTempoTotal != null)
         {
-            textoTempoTotal.text = $"Tempo de partida: {ultimaPartida.TempoFormatado()}"; // Use o método do objeto carregado
+            textoTempoTotal.text = $"Tempo de partida: {ultimaPartida.TempoFormatado()}";
         }
         else if (textoTempoTotal != null)
         {

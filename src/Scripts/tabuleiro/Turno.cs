@@ -16,7 +16,7 @@ public class Turno : MonoBehaviour
     public GameObject sombra;
     public Partida partida;
     public PerguntaResponder perguntaResponder;
-    // Ordem de turnos agora é usada como sequência fixa, mas elementos serão abreviações de cor nas regras do resto do código.
+    // Ordem fixa dos turnos, com as abreviações de cor usadas no resto do código.
     private List<string> ordemTurnos = new List<string> { "am", "vd", "vm", "az" }; // Amarelo, Verde, Vermelho, Azul
     private int indiceTurnoAtual = 0;
 
